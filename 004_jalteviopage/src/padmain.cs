@@ -848,15 +848,15 @@ namespace jaltevio.page
 			}
 			switch(opacity)
 			{
-				case 25:bar25.RadioCheck = true;
+				case 25:bar25.Checked = true;
 						break;
-				case 50:bar50.RadioCheck = true;
+				case 50:bar50.Checked = true;
 						break;
-				case 75:bar75.RadioCheck = true;
+				case 75:bar75.Checked = true;
 						break;
-				case 90:bar90.RadioCheck = true;
+				case 90:bar90.Checked = true;
 						break;
-				default:bar0.RadioCheck = true;
+				default:bar0.Checked = true;
 						break;
 			}
 			// The stored value is transparency, not opacity. For example, 25 gives Opacity
@@ -1705,7 +1705,7 @@ namespace jaltevio.page
 			System.Diagnostics.ProcessStartInfo startinfo=new System.Diagnostics.ProcessStartInfo();
 			startinfo.FileName="Update.exe";
 			startinfo.Arguments="";
-			startinfo.WorkingDirectory=Directory.GetCurrentDirectory()+"\\";
+			startinfo.WorkingDirectory=Directory.GetCurrentDirectory();
 			try
 			{
 				System.Diagnostics.Process process=System.Diagnostics.Process.Start(startinfo);
@@ -1838,9 +1838,11 @@ namespace jaltevio.page
 			string textstr = curTxt.Text;
 			try
 			{
-				// If the key is wrong, this assignment throws before any flag changes, so the note
-				// stays encrypted and read-only.
-				curTxt.Rtf=enc.StringDecrypt(textstr);
+				// If the key is wrong, StringDecrypt returns no RTF ("error:..." or garbage), and this
+				// throws before any flag changes, so the note stays encrypted and read-only.
+				string rtf=enc.StringDecrypt(textstr);
+				if(!rtf.StartsWith("{\\rtf")) throw new ArgumentException(rtf);
+				curTxt.Rtf=rtf;
 
 				TxtAssiInfo tai = (TxtAssiInfo)curTxt.Tag;
 				tai.encrypt = false;
@@ -1993,6 +1995,11 @@ namespace jaltevio.page
 			}
 
 
+		}
+
+		private void tabCtr_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			mousePosition = new Point(e.X,e.Y);
 		}
 
 		private void tabCtr_SelectedIndexChanged(object sender, System.EventArgs e)

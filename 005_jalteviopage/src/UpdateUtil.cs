@@ -292,7 +292,7 @@ namespace jaltevio.page
 			ProcessStartInfo psi = new ProcessStartInfo();
 			psi.FileName = filename;				//启动的外部程序名
 			psi.Arguments = arguments;				//传输的参数
-			psi.WorkingDirectory = System.IO.Directory.GetCurrentDirectory() + "\\";
+			psi.WorkingDirectory = System.IO.Directory.GetCurrentDirectory();
 			try
 			{
 				Process myProcess = Process.Start(psi);
@@ -310,7 +310,7 @@ namespace jaltevio.page
 		/* bool true - 成功 false - 失败
 		/* 
 		/************************************************************************/
-		private bool DownLoadFile(string WebPath,string FileName)
+		public bool DownLoadFile(string WebPath,string FileName)
 		{
 			try
 			{

@@ -108,7 +108,7 @@ namespace jaltevio.util {
         /// <summary>
         /// 不泊靠，自由按拖动
         /// </summary>
-        Default = 99
+        Other = 99
     }
     /// <summary>
     /// 绘制三角形所用的类别

@@ -22,7 +22,7 @@ namespace jaltevio.page
 	{
 		#region 成员及变量声明
 		private System.Drawing.Region regT,regR,regP;
-		private WinDock startWD;
+		private jaltevio.util.WinDock startWD;
 		private padmain main;
 		private ShowType showtype;
 		private Point mousePosition;
@@ -236,6 +236,40 @@ namespace jaltevio.page
 		private void LoadDll()
 		{
 		}
+		/// <summary>
+		/// Sets the shape for a dock type and sizes the form: a triangle in the corners, a strip
+		/// along an edge, the picture (bmppath) when not docked.
+		/// </summary>
+		private void ChangeSharp(DockType type)
+		{
+			// The picture's fallback draws this triangle, so it always holds a valid direction.
+			trigondir = TrigonDir.LeftTop;
+			switch(type)
+			{
+				case DockType.LeftTop:
+				case DockType.RightTop:
+					sharptype = "t";
+					if(type==DockType.RightTop)
+						trigondir = TrigonDir.RightTop;
+					Size = new Size(frmWidth,frmWidth);
+					break;
+				case DockType.Left:
+				case DockType.Right:
+					sharptype = "r";
+					recSize = new Size(frmWidth,frmHeight);
+					Size = recSize;
+					break;
+				case DockType.Top:
+					sharptype = "r";
+					recSize = new Size(frmHeight,frmWidth);
+					Size = recSize;
+					break;
+				default:
+					sharptype = "p";
+					break;
+			}
+			winsharp();
+		}
 		private void winsharp()
 		{
 			if(File.Exists(bmppath))
@@ -439,7 +473,7 @@ namespace jaltevio.page
 			showWidth = 5;
 			showHeight = 5;
 
-			startWD = new WinDock();
+			startWD = new jaltevio.util.WinDock();
 			if(showtype==ShowType.DoubleShow)
 			{
 				doubleItem.Checked = true;
@@ -543,6 +577,12 @@ namespace jaltevio.page
 			Left = startL;
 			Top = startT;
 			HideDock();
+		}
+		private void start_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			// A new drag may snap the tab in again.
+			mousePosition = new Point(e.X,e.Y);
+			isIn = false;
 		}
 		private void start_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
@@ -747,7 +787,7 @@ namespace jaltevio.page
 
 				if(up.GetUpList()==1)
 				{
-					up.StartProc("UpDate.Exe","");
+					up.StartProc("Update.exe","");
 				}
 			}
 			else
