@@ -96,6 +96,9 @@ namespace jaltevio.page
 		public void Brush()
 		{
 			int pos = 0;
+			//移除时不选中任何页（Mono 移除选中的最后一页时出错），之后再选回
+			TabPage selected = tabCtr.SelectedTab;
+			tabCtr.SelectedIndex = -1;
 			for(int i=0;i<pages.Count;i++)
 			{
 				TabPage page = (TabPage)pages[i];
@@ -111,6 +114,8 @@ namespace jaltevio.page
 					pos++;
 				}
 			}
+			if(tabCtr.TabCount>0)
+				tabCtr.SelectedIndex = System.Math.Max(0,tabCtr.TabPages.IndexOf(selected));
 		}
 	}
 }

@@ -1265,8 +1265,8 @@ namespace jaltevio.page
 		//粘贴初始化
 		private void InitPaste()
 		{
-			// Paste is enabled by format 0 only.
-			barPaste.Enabled= curTxt.CanPaste(DataFormats.GetFormat(0));
+			// Paste is enabled when text can be pasted (Mono has no format 0).
+			barPaste.Enabled= curTxt.CanPaste(DataFormats.GetFormat(DataFormats.Text));
 		}
 
 		//刷新隐藏列表
@@ -1411,6 +1411,7 @@ namespace jaltevio.page
 			{
 				// After a successful merge, all three page collections are cleared before
 				// rereading, so no page is tracked twice.
+				tabCtr.SelectedIndex = -1;
 				tabCtr.TabPages.Clear();
 				rtxts.Clear();
 				pagemanger.Clear();
@@ -1752,6 +1753,8 @@ namespace jaltevio.page
 			if(isok==DialogResult.No ) {tabCtr.SelectedIndex =i; return;};
 
 			rtxts.Remove(aTp);
+			// Nothing is selected while the page goes: Mono fails to remove the selected last page.
+			tabCtr.SelectedIndex = -1;
 			tabCtr.TabPages.Remove(aTp);
 			pagemanger.RemoveAt( aTp.Tag );
 			// If deleting or hiding leaves no visible page, a fresh empty note is created so the

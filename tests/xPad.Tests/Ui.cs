@@ -70,6 +70,12 @@ namespace xPad.Tests
 			return f => { read?.Invoke(f); Find<Button>(f, b => b.Text == button).PerformClick(); };
 		}
 
+		/// <summary>Closes a message box, handing its text to read.</summary>
+		public static Action<Form> Message(Action<string> read, string button = "OK")
+		{
+			return Press(button, f => read(Get<string>(f, "msgbox_text")));
+		}
+
 		/// <summary>Answers a file dialog with a path and a filter.</summary>
 		public static Action<Form> File(string path, int filterIndex = 1)
 		{
