@@ -91,7 +91,7 @@ namespace jaltevio.page
 			get{ return chkCase.Checked ? RichTextBoxFinds.MatchCase : RichTextBoxFinds.None; }
 		}
 
-		//从当前选择之后查找下一个，找到则选中
+		//从当前选择之后查找下一个，找到则选中（Mono 的 Find 不选中）
 		protected bool FindNext()
 		{
 			if(txtFind.Text=="") return false;
@@ -102,6 +102,7 @@ namespace jaltevio.page
 				MessageBox.Show("找不到\""+txtFind.Text+"\"",this.Text,MessageBoxButtons.OK,MessageBoxIcon.Information);
 				return false;
 			}
+			txt.Select(at,txtFind.Text.Length);
 			return true;
 		}
 

@@ -83,6 +83,7 @@ namespace jaltevio.page
 			int at;
 			while(start<txt.TextLength && (at = txt.Find(txtFind.Text,start,FindOptions))!=-1)
 			{
+				txt.Select(at,txtFind.Text.Length);
 				txt.SelectedText = txtReplace.Text;
 				start = at + txtReplace.Text.Length;
 				n++;
