@@ -42,10 +42,11 @@ namespace xPad.Tests
 			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
 		}
 
-		/// <summary>Each action answers the next modal dialog that opens, in turn.</summary>
+		/// <summary>Each action answers the next window that opens, in turn.</summary>
 		public static void Answer(params Action<Form>[] acts)
 		{
 			foreach (var a in acts) answers.Enqueue(a);
+			foreach (Form f in Application.OpenForms) answered.Add(f);
 			if (timer == null)
 			{
 				timer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -53,7 +54,7 @@ namespace xPad.Tests
 				{
 					if (answers.Count == 0) return;
 					foreach (Form f in Application.OpenForms)
-						if (f.Modal && f.Visible && answered.Add(f))
+						if (f.Visible && answered.Add(f))
 						{
 							var act = answers.Dequeue();
 							f.BeginInvoke(new MethodInvoker(() => act(f)));
