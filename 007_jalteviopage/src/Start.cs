@@ -497,10 +497,14 @@ namespace jaltevio.page
 			regK.SetValue("startL",Left);
 			regK.SetValue("startT",Top);
 			regK.SetValue("showtype", (int)showtype);
+			// Closing writes the key out (Mono's registry is written a few seconds later or at
+			// Close), before the exit kills the process.
+			regK.Close();
 			regK = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\xxCS\Pad\Main");
 			regK.SetValue("opacity",main.Frmopacity);
 			regK.SetValue("width",main.Width);
 			regK.SetValue("height",main.Height);
+			regK.Close();
 		}
 		private void MoveFile()
 		{

@@ -125,6 +125,10 @@ namespace xPad.Tests
 				Assert.True(s.IsDisposed);
 				Assert.Contains("kept at exit", File.ReadAllText(Ui.Store));
 				Assert.NotNull(Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\xxCS\Pad\Start").GetValue("docktype"));
+				// Written out at once, before the exit kills the process (Mono keeps the registry in files).
+				var keys = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono/registry/CurrentUser/software/microsoft/xxcs/pad");
+				Assert.Contains("docktype", File.ReadAllText(Path.Combine(keys, "start/values.xml")));
+				Assert.Contains("opacity", File.ReadAllText(Path.Combine(keys, "main/values.xml")));
 				File.Delete(Ui.Store);
 			});
 		}
