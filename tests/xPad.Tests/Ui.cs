@@ -26,6 +26,7 @@ namespace xPad.Tests
 			thread.IsBackground = true;
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
+			AppDomain.CurrentDomain.ProcessExit += delegate { Reset(); };
 		}
 
 		public static void Run(Action body)
