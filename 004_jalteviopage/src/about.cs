@@ -27,8 +27,8 @@ namespace jaltevio.page
 		{
 			this.lblTitle = new System.Windows.Forms.Label();
 			this.lblVersion = new System.Windows.Forms.Label();
-			this.txtDance = new System.Windows.Forms.TextBox();
-			this.txtTennis = new System.Windows.Forms.TextBox();
+			this.txtDance = new MovieBox();
+			this.txtTennis = new MovieBox();
 			this.btnOK = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
@@ -88,6 +88,21 @@ namespace jaltevio.page
 			this.Load += new System.EventHandler(this.about_Load);
 			this.Closed += new System.EventHandler(this.about_Closed);
 			this.ResumeLayout(false);
+		}
+
+		//CharMovie sets Lines (that is, Text) from its own thread; Mono's TextBox is not thread-safe,
+		//so the frames are handed to the UI thread.
+		private class MovieBox : TextBox
+		{
+			public override string Text
+			{
+				get { return base.Text; }
+				set
+				{
+					if (InvokeRequired) BeginInvoke(new MethodInvoker(delegate { base.Text = value; }));
+					else base.Text = value;
+				}
+			}
 		}
 
 		//动画循环不返回，各在后台线程中播放
