@@ -25,7 +25,10 @@ namespace xPad.Tests
 			Ui.Run(() =>
 			{
 				Ui.Reset();
+				Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory); // the app folder, with default.gif
 				var s = new Start();
+				s.Show();
+				Assert.Equal(new Rectangle(0, 0, 40, 30), s.Bounds);
 				Drag(s, 5, 5);
 				Assert.Equal(DockType.LeftTop, Ui.Get<DockType>(s, "docktype"));
 				Assert.Equal(new Size(20, 20), s.Size);
@@ -48,6 +51,15 @@ namespace xPad.Tests
 				Assert.Equal(DockType.Top, Ui.Get<DockType>(s, "docktype"));
 				Assert.Equal(new Size(50, 20), s.Size);
 				Assert.Equal(5 - 20, s.Top);
+
+				// Dropped in the middle it takes the picture's shape again and keeps its place.
+				Drag(s, 400, 300);
+				Assert.Equal(DockType.Other, Ui.Get<DockType>(s, "docktype"));
+				Assert.Equal(new Rectangle(400, 300, 40, 30), s.Bounds);
+				Ui.Call(s, "Save");
+				Assert.Equal(new Size(40, 30), new Start().Size);
+				Assert.Equal(99, Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\xxCS\Pad\Start").GetValue("docktype"));
+				s.Hide();
 			});
 		}
 
