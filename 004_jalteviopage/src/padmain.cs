@@ -1046,7 +1046,9 @@ namespace jaltevio.page
 	
 		private string replacetotxt(string str)
 		{
-			string strs = str;
+			// Mono's RichTextBox writes a character above U+00FF as \' and four hex digits, which no
+			// reader takes back; \uN? (N signed 16-bit) is read back.
+			string strs = System.Text.RegularExpressions.Regex.Replace(str,@"(?<!\\)\\'([0-9A-F]{4})",m => "\\u"+(short)Convert.ToInt32(m.Groups[1].Value,16)+"?");
 			return strs;
 		}
 
@@ -1203,9 +1205,9 @@ namespace jaltevio.page
 			{
 				if(dlg.ShowDialog() == DialogResult.OK )				
 					if (dlg.FilterIndex==2)
-						curTxt.SaveFile(dlg.FileName,RichTextBoxStreamType.RichText);
+						File.WriteAllText(dlg.FileName,replacetotxt(curTxt.Rtf));
 					else
-						curTxt.SaveFile(dlg.FileName,RichTextBoxStreamType.PlainText);
+						File.WriteAllText(dlg.FileName,curTxt.Text,Encoding.GetEncoding("gb2312"));
 			}
 			catch(Exception e)
 			{
@@ -1808,7 +1810,7 @@ namespace jaltevio.page
 			if(!EncryptStatic) return;
 			Encrypt enc=new Encrypt(EncryptKey); 
 			//加密文本
-			string textstr = curTxt.Rtf;
+			string textstr = replacetotxt(curTxt.Rtf);
 			curTxt.Clear();
 			// The RTF is read before Clear and stored as the box's plain text, so the ciphertext
 			// is what shows and what gets saved. Decrypt reverses this by reading Text and

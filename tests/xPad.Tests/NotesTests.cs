@@ -79,7 +79,7 @@ namespace xPad.Tests
 			Ui.Run(() =>
 			{
 				var m = Pad();
-				m.CurPad.Text = "first";
+				m.CurPad.Text = "中文便签 龥 first";
 				Tool(m, "barNew");
 				m.CurPad.Text = "second";
 				Tool(m, "barWrap");
@@ -87,7 +87,7 @@ namespace xPad.Tests
 				m.CurPad.Text = "third";
 				Click(m, "barLock_Click");
 				Tool(m, "barNew");
-				m.CurPad.Text = "fourth";
+				m.CurPad.Text = "中文 fourth";
 				Ui.Answer(KeyDialog("k1"));
 				Click(m, "barStringEncrypt_Click");
 				Tool(m, "barNew");
@@ -208,15 +208,15 @@ namespace xPad.Tests
 			{
 				var dir = Ui.TempDir();
 				var m = Pad();
-				m.CurPad.Text = "save me";
+				m.CurPad.Text = "中文 龥 save me";
 				Ui.Answer(Ui.File(Path.Combine(dir, "out.txt"), 1));
 				Click(m, "barSaveAs_Click");
-				Assert.Equal("save me", File.ReadAllText(Path.Combine(dir, "out.txt")).TrimEnd());
+				Assert.Equal("中文 龥 save me", File.ReadAllText(Path.Combine(dir, "out.txt"), Encoding.GetEncoding("gb2312")).TrimEnd());
 				Ui.Answer(Ui.File(Path.Combine(dir, "out.rtf"), 2));
 				Click(m, "barSaveAs_Click");
 				var rich = new RichTextBox();
 				rich.LoadFile(Path.Combine(dir, "out.rtf"), RichTextBoxStreamType.RichText);
-				Assert.Equal("save me", rich.Text.TrimEnd());
+				Assert.Equal("中文 龥 save me", rich.Text.TrimEnd());
 				m.Dispose();
 			});
 		}

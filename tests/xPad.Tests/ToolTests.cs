@@ -184,7 +184,7 @@ namespace xPad.Tests
 			Ui.Run(() =>
 			{
 				var m = Pad();
-				m.CurPad.Text = "my note";
+				m.CurPad.Text = "我的便签 龥 my note";
 				Ui.Answer(KeyDialog("key1"));
 				Click(m, "barStringEncrypt_Click");
 				Assert.DoesNotContain("my note", m.CurPad.Text);
@@ -200,7 +200,7 @@ namespace xPad.Tests
 
 				Ui.Answer(KeyDialog("key1"));
 				Click(m, "barStringDecrypt_Click");
-				Assert.Equal("my note", m.CurPad.Text.TrimEnd());
+				Assert.Equal("我的便签 龥 my note", m.CurPad.Text.TrimEnd());
 				Assert.False(m.CurPad.ReadOnly);
 				Assert.False(Info(m, Pages(m)[0]).encrypt);
 				m.Dispose();
