@@ -1064,7 +1064,11 @@ namespace jaltevio.page
 			barItalic.Checked = SelectFont.Italic;
 			barUnline.Checked = SelectFont.Underline;
 
-			switch(curTxt.SelectionAlignment)
+			HorizontalAlignment align = HorizontalAlignment.Left;
+			// Mono's RichTextBox throws here for a caret on a later screen line of a wrapped first
+			// paragraph; Left is taken then.
+			try { align = curTxt.SelectionAlignment; } catch(NullReferenceException) {}
+			switch(align)
 			{
 				case HorizontalAlignment.Left: 
 					barLeft.Pushed = true;
@@ -1354,18 +1358,21 @@ namespace jaltevio.page
 					barCenter.Pushed = false;
 					barRight.Pushed = false;
 					curTxt.SelectionAlignment=HorizontalAlignment.Left;
+					isChange = true;
 					break;
 				case "barCenter":
 					barLeft.Pushed = false;
 					barCenter.Pushed = true;
 					barRight.Pushed = false;
 					curTxt.SelectionAlignment=HorizontalAlignment.Center;
+					isChange = true;
 					break;
 				case "barRight":
 					barLeft.Pushed = false;
 					barCenter.Pushed = false;
 					barRight.Pushed = true;
 					curTxt.SelectionAlignment=HorizontalAlignment.Right;
+					isChange = true;
 					break;
 				case "barWrap":
 					barWrap.Pushed=!barWrap.Pushed;
@@ -1383,9 +1390,11 @@ namespace jaltevio.page
 				case "barBullets":
 					barBullets.Pushed =!barBullets.Pushed;
 					curTxt.SelectionBullet = barBullets.Pushed ;
+					isChange = true;
 					break;
 				case "barColor":
 					curTxt.SelectionColor = curColor;
+					isChange = true;
 					break;
 			}
 		}
@@ -1406,6 +1415,8 @@ namespace jaltevio.page
 
 		private void barIn_Click(object sender, System.EventArgs e)
 		{
+			// The merge rereads the store file, so notes typed since the last save are saved first.
+			Save();
 			OpenFileDialog dlg=new OpenFileDialog();
 			dlg.Filter="xml文件 (*.xml)|*.xml";
 			dlg.Title="导入";
@@ -1441,6 +1452,7 @@ namespace jaltevio.page
 			{
 				curTxt.SelectionFont=(Font)dlg.Font.Clone();
 				curTxt.SelectionColor = dlg.Color;
+				isChange = true;
 			}
 		}
 
@@ -1458,6 +1470,7 @@ namespace jaltevio.page
 			dlg.ShowDialog();
 			curTxt.SelectionColor = dlg.Color;
 			curColor = dlg.Color ;
+			isChange = true;
 
 			int i = barColor.ImageIndex ;
 			Bitmap bitmap=(Bitmap)imageList.Images[i];
@@ -1759,6 +1772,8 @@ namespace jaltevio.page
 			tabCtr.SelectedIndex = -1;
 			tabCtr.TabPages.Remove(aTp);
 			pagemanger.RemoveAt( aTp.Tag );
+			// The hidden list names pages by their index, which RemoveAt has just renumbered.
+			BrushHideList();
 			// If deleting or hiding leaves no visible page, a fresh empty note is created so the
 			// form is never empty.
 			if(pagemanger.ShowCount==0 )
@@ -2093,8 +2108,10 @@ namespace jaltevio.page
 		{
 			Uri uri = GetLinkUri(e.LinkText);
 			if(uri==null) return;
-			// Only URIs that passed GetLinkUri reach the shell.
-			System.Diagnostics.Process.Start(uri.AbsoluteUri);
+			// Only URIs that passed GetLinkUri reach the shell. Mono 6.8 cannot start a URL, so
+			// the desktop's opener is started with it then.
+			try { System.Diagnostics.Process.Start(uri.AbsoluteUri); }
+			catch(System.ComponentModel.Win32Exception) { System.Diagnostics.Process.Start("xdg-open",uri.AbsoluteUri); }
 		}
 
 		//只打开网页和邮件链接

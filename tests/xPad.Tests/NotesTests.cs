@@ -238,7 +238,6 @@ namespace xPad.Tests
 
 				Tool(m, "barNew");
 				m.CurPad.Text = "C";
-				m.Save();
 				Ui.Answer(Ui.File(backup));
 				Click(m, "barIn_Click");
 				Assert.Equal(new[] { "A", "B", "A", "B", "C" }, Pages(m).Select(p => Box(m, p).Text.TrimEnd()).ToArray());
@@ -280,6 +279,13 @@ namespace xPad.Tests
 				var rows = new DataSet();
 				rows.ReadXml(Ui.Store);
 				Assert.Equal(new[] { "False", "False", "True" }, rows.Tables["PadInfo"].Rows.Cast<DataRow>().Select(r => r["Hide"].ToString()).ToArray());
+
+				// A delete renumbers the pages, and the list with them.
+				Select(m, 0);
+				Click(m, "barDel_Click");
+				Assert.Equal("1 便签2", list[2].Text);
+				Ui.Call(m, "barList_Click", list[2], EventArgs.Empty);
+				Assert.Equal(new[] { "便签1", "便签2" }, Shown(m));
 				m.Dispose();
 			});
 		}
@@ -319,6 +325,14 @@ namespace xPad.Tests
 				Assert.Null(link("file:///etc/passwd"));
 				Assert.Null(link("javascript:alert(1)"));
 				Assert.Null(link(" "));
+
+				var dir = Ui.TempDir();
+				File.WriteAllText("browser", "#!/bin/sh\necho \"$1\" > " + dir + "/opened\n");
+				System.Diagnostics.Process.Start("chmod", "+x browser").WaitForExit();
+				Environment.SetEnvironmentVariable("BROWSER", dir + "/browser");
+				Ui.Call(m, "rtxt_LinkClicked", m.CurPad, new LinkClickedEventArgs("http://example.com/a1"));
+				for (int i = 0; i < 100 && !File.Exists("opened"); i++) Ui.Wait(50);
+				Assert.Equal("http://example.com/a1", File.ReadAllText("opened").Trim());
 				m.Dispose();
 			});
 		}

@@ -44,6 +44,46 @@ namespace xPad.Tests
 		}
 
 		[Fact]
+		public void FormattingOnlyChangesAreSaved()
+		{
+			Ui.Run(() =>
+			{
+				var m = Pad();
+				m.CurPad.Text = "plain styled";
+				m.Save();
+				m.CurPad.Select(6, 6);
+				Ui.Answer(Ui.Press("OK"));
+				Ui.Call(m, "contextMenu_Color_Popup", null, EventArgs.Empty);
+				m.Save();
+				var again = new padmain().CurPad;
+				again.Select(8, 0);
+				Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), again.SelectionColor.ToArgb());
+				foreach (var button in new[] { "barCenter", "barBullets", "barColor", "barFontStyle" })
+				{
+					Ui.Set(m, "isChange", false);
+					Ui.Answer(Ui.Press("OK"));
+					Tool(m, button);
+					Assert.True(Ui.Get<bool>(m, "isChange"), button);
+				}
+				m.Dispose();
+			});
+		}
+
+		[Fact]
+		public void TheCaretOnAWrappedFirstLineIsTakenAsLeftAligned()
+		{
+			Ui.Run(() =>
+			{
+				var m = Pad();
+				m.CurPad.Text = string.Join(" ", Enumerable.Repeat("wrapping", 60)) + "\nend";
+				Tool(m, "barCenter");
+				m.CurPad.Select(150, 0);
+				Assert.True(Ui.Get<ToolBarButton>(m, "barLeft").Pushed);
+				m.Dispose();
+			});
+		}
+
+		[Fact]
 		public void FindSelectsTheNextHitAndSaysWhenThereIsNone()
 		{
 			Ui.Run(() =>
