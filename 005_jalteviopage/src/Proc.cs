@@ -44,6 +44,10 @@ namespace jaltevio.page
 			try
 			{
 				Process[] myProcesses = Process.GetProcessesByName(processName);
+				// Under Mono another program's process is named after the runtime (mono-sgen), so
+				// the one whose command line names the program's file is taken then.
+				if(myProcesses.Length==0)
+					myProcesses = Array.FindAll(Process.GetProcesses(),p => RunsFile(p,processName+".exe"));
 				foreach (Process thisProcess in myProcesses)
 				{
 					if(!thisProcess.CloseMainWindow())
@@ -59,6 +63,18 @@ namespace jaltevio.page
 				return false;
 			}
 			return false;
+		}
+		//进程的命令行（Linux 的 /proc）是否含有该程序文件
+		private static bool RunsFile(Process p,string file)
+		{
+			try
+			{
+				return Array.Exists(File.ReadAllText("/proc/"+p.Id+"/cmdline").Split('\0'),a => string.Equals(Path.GetFileName(a),file,StringComparison.OrdinalIgnoreCase));
+			}
+			catch
+			{
+				return false;
+			}
 		}
 		//判断update是否存在文件 返回值：1-要更新 2-不需要 3-有更新
 		public int GetStatic()

@@ -190,10 +190,20 @@ namespace xPad.Tests
 				var m = NotesTests.Pad();
 				NotesTests.Click(m, "bar_Update_Click");
 				for (int i = 0; i < 100 && File.Exists("updatelist.xml"); i++) Thread.Sleep(100);
-				foreach (var p in Process.GetProcessesByName("Update")) p.Kill();
 				Assert.False(File.Exists("updatelist.xml"));
+				new Proc().KillProcess("Update");
 				m.Dispose();
 			});
+		}
+
+		[Fact]
+		public void UpdateClosesARunningXPad()
+		{
+			var dir = Ui.TempDir();
+			var pad = Process.Start(new ProcessStartInfo("mono", Path.Combine(Bin, "xPad.exe")) { WorkingDirectory = dir, UseShellExecute = false });
+			Thread.Sleep(3000);
+			new Proc().KillProcess("xPad");
+			Assert.True(pad.WaitForExit(10000));
 		}
 
 		[Fact]
