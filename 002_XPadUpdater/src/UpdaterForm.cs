@@ -127,11 +127,10 @@ namespace XPadUpdater
         // exists.
         foreach (Process pp in Process.GetProcessesByName("xPad"))
           IsPadRunning = true;
-        // Under Mono another program's process is named after the runtime (mono-sgen); its
-        // command line (/proc/<pid>/cmdline) names xPad.exe.
-        foreach (Process pp in Process.GetProcesses())
-          if (!IsPadRunning && File.Exists("/proc/" + pp.Id + "/cmdline"))
-            IsPadRunning = Array.Exists(File.ReadAllText("/proc/" + pp.Id + "/cmdline").Split('\0'), a => Path.GetFileName(a).Equals("xPad.exe", StringComparison.OrdinalIgnoreCase));
+        // Under Mono another program's process is named after the runtime (mono-sgen); Proc
+        // finds xPad by its command line.
+        if (!IsPadRunning)
+          IsPadRunning = Array.Exists(Process.GetProcesses(), pp => jaltevio.page.Proc.RunsFile(pp, "xPad.exe"));
       }
       catch
       {

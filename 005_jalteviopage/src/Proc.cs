@@ -65,7 +65,7 @@ namespace jaltevio.page
 			return false;
 		}
 		//进程的命令行（Linux 的 /proc）是否含有该程序文件
-		private static bool RunsFile(Process p,string file)
+		internal static bool RunsFile(Process p,string file)
 		{
 			try
 			{
