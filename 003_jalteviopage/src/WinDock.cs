@@ -37,13 +37,13 @@ namespace jaltevio.page
 				// Reset at each row start so a run is never carried over from the previous row's
 				// last pixel.
 				InRgn =true;
-				for (int x=0;x<Width;x++)
+				for (int x=0;x<=Width;x++)
 				{
 					//将每个纵坐标是y的点颜色与透明色比较
-					//如果相同则是透明的不需要加入区域范围 
-					hitColor =Picture.GetPixel(x,y);
+					//如果相同则是透明的不需要加入区域范围；行尾之后按透明处理，到达右边界的区域也完整加入
+					hitColor =x<Width ? Picture.GetPixel(x,y) : TransparentColor;
 					//判断当前行是否到达边界 
-					if (hitColor==TransparentColor || x==Width-1) 
+					if (hitColor==TransparentColor) 
 					{
 						//到达边界           
 						if(InRgn==false)
@@ -101,6 +101,7 @@ namespace jaltevio.page
 			// the named corner.
 			roundShape.AddLines(pointlist); 
 			Region hotSpot =new Region(roundShape); 
+			roundShape.Dispose();
 			
 			return hotSpot;
 
@@ -121,6 +122,7 @@ namespace jaltevio.page
 			
 			roundShape.AddLines(pointlist); 
 			Region hotSpot =new Region(roundShape); 
+			roundShape.Dispose();
 			
 			return hotSpot;
 		}

@@ -845,6 +845,7 @@ namespace jaltevio.page
 				if(aKey.GetValue("opacity")!=null) opacity = Convert.ToInt16(aKey.GetValue("opacity"));
 				if(aKey.GetValue("width")!=null) Width = (Int16)Convert.ToInt16(aKey.GetValue("width"));
 				if(aKey.GetValue("height")!=null) Height = (Int16)Convert.ToInt16(aKey.GetValue("height"));
+				aKey.Close();
 			}
 			switch(opacity)
 			{
@@ -1151,8 +1152,8 @@ namespace jaltevio.page
 				myDataSet.ReadXml(newfilename);
 				// The imported file's table is the base and the current store's rows are appended
 				// after it. The merged table then overwrites the store. If either file lacks a
-				// PadInfo table, the call fails and false is returned, so the current pages are
-				// left as they are.
+				// PadInfo table, the call fails, the error is shown and false is returned, so the
+				// current pages are left as they are.
 				DataTable myDataTable= myDataSet.Tables["PadInfo"].Copy();
 
 				myDataSet = new DataSet();
@@ -1193,8 +1194,9 @@ namespace jaltevio.page
 				myDataSet.WriteXml(filename);
 				return true;
 			}
-			catch
+			catch(Exception e)
 			{
+				MessageBox.Show("导入出错！\n-----------------------\n"+e.ToString(),"错误");
 				return false;
 			}
 		}
@@ -1477,7 +1479,8 @@ namespace jaltevio.page
 			Graphics g=Graphics.FromImage(bitmap);
 			// An 8x8 swatch in the current colour is painted inside the 16x16 colour icon.
 			Rectangle ret = new Rectangle(7,7,8,8);
-			g.FillRectangle(new SolidBrush(dlg.Color ),ret );
+			using(SolidBrush brush = new SolidBrush(dlg.Color)) g.FillRectangle(brush,ret );
+			g.Dispose();
 			
 
 			// The image is removed only when the button already points at the previously appended
@@ -2093,10 +2096,10 @@ namespace jaltevio.page
 				string titlestr = file.Substring(file.LastIndexOf("\\")+1);
 				tai.title = titlestr;
 				CreateNewPage("",tai);
-				// A file counts as RTF when ".rtf" appears anywhere after the first character of
-				// the path, not only at the end. Other files are read as text.
+				// A file counts as RTF when its extension is ".rtf", in any case. Other files are
+				// read as text.
 				if(file!="")
-					if(file.IndexOf(".rtf",0) > 0)
+					if(Path.GetExtension(file).ToLower()==".rtf")
 						curTxt.LoadFile(file,RichTextBoxStreamType.RichText);
 					else
 						curTxt.Text = ReadTxtFile(file);

@@ -29,6 +29,7 @@ namespace jaltevio.page
 			try
 			{
 				Process myProcess = Process.Start(psi);
+				if(myProcess != null) myProcess.Dispose();
 			}
 			catch
 			{
@@ -53,16 +54,15 @@ namespace jaltevio.page
 					if(!thisProcess.CloseMainWindow())
 					{	//不能关闭时调用。
 						thisProcess.Kill();
-						return true;
 					}
 				}
+				return myProcesses.Length > 0;
 			}
 			catch(Exception e)
 			{
 				e.ToString();
 				return false;
 			}
-			return false;
 		}
 		//进程的命令行（Linux 的 /proc）是否含有该程序文件
 		internal static bool RunsFile(Process p,string file)
@@ -100,7 +100,7 @@ namespace jaltevio.page
 					}
 					catch
 					{
-						return flag = 1;
+						flag = 1;
 					}
 				}
 			}
@@ -113,6 +113,8 @@ namespace jaltevio.page
 		{
 			try
 			{
+				UpdateInfo = "";
+				UpdateSize = 0;
 				DataSet ds = new DataSet();
 				ds.ReadXml(filename);
 				foreach(DataRow dr in ds.Tables["files"].Select("flag=0"))

@@ -24,7 +24,7 @@ namespace jaltevio.page
 		//bool 成功、失败
 		public bool GetUpInfo()
 		{
-			string WebPath = "http://updates.example/xPad/" + fileinfo;	//网站地址
+			string WebPath = "https://updates.example/xPad/" + fileinfo;	//网站地址
 			string FileName = System.IO.Directory.GetCurrentDirectory()+ "\\" + fileinfo;//本地地址
 			try
 			{
@@ -85,7 +85,7 @@ namespace jaltevio.page
 					if(!htVer.Contains(filename))
 						htVer[filename]=filename;
 					//查找最新版本
-					if(dr["Ver"].ToString().CompareTo(strLastVer)>0)
+					if(IsNewer(dr["Ver"].ToString(),strLastVer))
 						strLastVer=dr["Ver"].ToString();
 					#endregion
 				}
@@ -115,12 +115,13 @@ namespace jaltevio.page
 					else
 						localver = "";					
 
-					foreach(DataRow dr in dtFiles.Select("file='" + filename.Replace("'", "''") + "' and ver>'" + localver + "'"))
+					foreach(DataRow dr in dtFiles.Select("file='" + filename.Replace("'", "''") + "'"))
 					{
+						if(!IsNewer(dr["ver"].ToString().Trim(),localver)) continue;
 						hasUp = true;				
 
 						remark = remark + dr["remark"].ToString().Trim() + "\n";
-						if(dr["ver"].ToString().Trim().CompareTo(newver) > 0)
+						if(IsNewer(dr["ver"].ToString().Trim(),newver))
 						{
 							newver = dr["ver"].ToString().Trim();
 							size = dr["size"].ToString();
@@ -230,14 +231,15 @@ namespace jaltevio.page
 						else
 							localver = "";					
 
-						foreach(DataRow dr in dtFiles.Select("file='" + filename.Replace("'", "''") + "' and ver>'" + localver + "'"))
+						foreach(DataRow dr in dtFiles.Select("file='" + filename.Replace("'", "''") + "'"))
 						{
+							if(!IsNewer(dr["ver"].ToString().Trim(),localver)) continue;
 							hasUp = true;				
 
 							remark = remark + dr["remark"].ToString().Trim() + "\n";
 							if(dr["remark"].ToString().Trim()!="")
 								arrRemark.Add(dr["remark"].ToString().Trim());
-							if(dr["ver"].ToString().Trim().CompareTo(newver) > 0)
+							if(IsNewer(dr["ver"].ToString().Trim(),newver))
 							{
 								newver = dr["ver"].ToString().Trim();
 								size = dr["size"].ToString();
@@ -262,14 +264,12 @@ namespace jaltevio.page
 					file1.Close();
 
 
-					//保存最后更新版本号	
-					regKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\xxCS\\Pad\\Start");
-					regKey.SetValue("LastUpVer",lastVer);
-					regKey.Close();
-
-					//若有有效文件则保存文件
+					//若有有效文件则保存文件，保存成功后才记下最后更新版本号
 					if(SaveUpList(arrList,ds.Tables["WebPath"]))
 					{
+						regKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\xxCS\\Pad\\Start");
+						regKey.SetValue("LastUpVer",lastVer);
+						regKey.Close();
 						try{System.IO.File.Delete(fileinfo);}catch{}
 						if(arrList.Count>0)
 							return 1;
@@ -296,12 +296,21 @@ namespace jaltevio.page
 			try
 			{
 				Process myProcess = Process.Start(psi);
+				if(myProcess != null) myProcess.Dispose();
 			}
 			catch
 			{
 				return false;
 			}
 			return true;
+		}
+		//版本号比较：按各段的数字比较（1.10 比 1.9 新），不是版本号时按字符串比较（空串最旧）
+		private static bool IsNewer(string ver,string than)
+		{
+			Version v1,v2;
+			if(Version.TryParse(ver,out v1) && Version.TryParse(than,out v2))
+				return v1 > v2;
+			return ver.CompareTo(than) > 0;
 		}
 		/************************************************************************/
 		/* 下载文件
@@ -312,10 +321,12 @@ namespace jaltevio.page
 		/************************************************************************/
 		public bool DownLoadFile(string WebPath,string FileName)
 		{
+			HttpWebResponse Httpresponse = null;
+			FileStream file = null;
 			try
 			{
 				HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(WebPath);
-				HttpWebResponse Httpresponse = (HttpWebResponse)webRequest.GetResponse();
+				Httpresponse = (HttpWebResponse)webRequest.GetResponse();
 
 				Stream myStream = Httpresponse.GetResponseStream();
 				byte[] btArray = new byte[Httpresponse.ContentLength];
@@ -323,7 +334,7 @@ namespace jaltevio.page
 
 				int currpage = 0;
 				int currsize = btArray.Length;
-				FileStream file = new FileStream(FileName, FileMode.Create, FileAccess.Write); 
+				file = new FileStream(FileName, FileMode.Create, FileAccess.Write); 
 			
 				while (Size > 0) 
 				{
@@ -341,6 +352,12 @@ namespace jaltevio.page
 			catch
 			{
 				return false;
+			}
+			finally
+			{
+				//出错时也关闭文件和连接
+				if(file != null) file.Close();
+				if(Httpresponse != null) Httpresponse.Close();
 			}
 		}
 		/*

@@ -75,9 +75,9 @@ namespace jaltevio.util {
             byte[] rgbIV = Encoding.UTF8.GetBytes(sIv);
             try {
                 rgbKey = Encoding.UTF8.GetBytes(sKey.Substring(0,8));
-                //将文件读取到文件流中  
-                FileStream fin = new FileStream(m_InFilePath, FileMode.Open, FileAccess.Read);
-                FileStream fout = new FileStream(m_OutFilePath, FileMode.OpenOrCreate, FileAccess.Write);
+                //将文件读取到内存流中，密文也先写到内存，完成后才写入输出文件（输入输出可以是同一文件，出错时不占用文件）
+                MemoryStream fin = new MemoryStream(File.ReadAllBytes(m_InFilePath));
+                MemoryStream fout = new MemoryStream();
                 fout.SetLength(0);
                 //每次从文件中读取100个字节并加密
                 byte[] bytIn = new byte[100];
@@ -95,6 +95,7 @@ namespace jaltevio.util {
                 }
                 //关闭流
                 cs.Close();
+                File.WriteAllBytes(m_OutFilePath, fout.ToArray());
                 fout.Close();
                 fin.Close();
             }
@@ -121,10 +122,10 @@ namespace jaltevio.util {
             byte[] rgbIV = Encoding.UTF8.GetBytes(sIv);
             try {
                 rgbKey = Encoding.UTF8.GetBytes(sKey.Substring(0, 8));
-                //创建一个需要解密的文件流 
-                FileStream fin = new FileStream(m_InFilePath, FileMode.Open, FileAccess.Read);
-                //创建一个包含解密信息的文件流 
-                FileStream fout = new FileStream(m_OutFilePath, FileMode.OpenOrCreate, FileAccess.Write);
+                //创建一个需要解密的内存流 
+                MemoryStream fin = new MemoryStream(File.ReadAllBytes(m_InFilePath));
+                //创建一个包含解密信息的内存流，解密完成后才写入输出文件（输入输出可以是同一文件，密钥错误时原文件不变）
+                MemoryStream fout = new MemoryStream();
                 fout.SetLength(0);
                 //每次解密100个字节
                 byte[] bytIn = new byte[100];
@@ -140,6 +141,7 @@ namespace jaltevio.util {
                     cs.Write(bytIn, 0, intBytesRead);
                 }
                 cs.Close();
+                File.WriteAllBytes(m_OutFilePath, fout.ToArray());
                 fout.Close();
                 fin.Close();
                
@@ -168,7 +170,7 @@ namespace jaltevio.util {
             byte[] rgbKey = null;
             byte[] rgbIV = Encoding.UTF8.GetBytes(sIv);
             try {
-                rgbKey = Encoding.UTF8.GetBytes(sKey.Substring(0,sKey.Length));
+                rgbKey = Encoding.UTF8.GetBytes(sKey.Substring(0,8));
                 DESCryptoServiceProvider dsp = new DESCryptoServiceProvider();
                 byte[] inputBye = Encoding.UTF8.GetBytes(strText);
                 MemoryStream ms = new MemoryStream();

@@ -21,9 +21,9 @@ namespace jaltevio.util {
             int Y = 0;
             for (Y = 0; Y < Height; Y++) {
                 IsStart = true;
-                for (X = 0; X < Width; X++) {
-                    Color Pixel = Picture.GetPixel(X, Y);
-                    if (Pixel == TransparentColor || X == Width - 1)  // Alpha pixel or last pixel
+                for (X = 0; X <= Width; X++) {
+                    Color Pixel = X < Width ? Picture.GetPixel(X, Y) : TransparentColor;
+                    if (Pixel == TransparentColor)  // Alpha pixel, or past the last pixel (ends a run that reaches the edge)
                     {
                         if (!IsStart) {
                             R.Width = X - R.X;
@@ -60,6 +60,7 @@ namespace jaltevio.util {
                 pa = new Point[] { new Point(0, y), new Point(x, y), new Point(0, 0) };
             m_p.AddLines(pa);
             Region region = new Region(m_p);
+            m_p.Dispose();
             return region;
         }
         /// <summary>
@@ -78,6 +79,7 @@ namespace jaltevio.util {
             Point[] pa = new Point[] { new Point(0, 0), new Point(0, y), new Point(x, y), new Point(x, 0) };
             m_p.AddLines(pa);
             Region region = new Region(m_p);
+            m_p.Dispose();
             return region;
         }
     }

@@ -134,11 +134,11 @@ namespace jaltevio.util {
                 {
                     decimal.Parse(substr);
                     mathstring = mathstring.Replace("(" + substr + ")", substr);
-                    formatminus(mathstring, index + 1);
+                    mathstring = formatminus(mathstring, index + 1);
                 }
                 catch
                 {
-                    formatminus(mathstring, index + 1);
+                    mathstring = formatminus(mathstring, index + 1);
                 }
             }
             return mathstring;

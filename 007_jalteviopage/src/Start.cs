@@ -279,6 +279,7 @@ namespace jaltevio.page
 				// into a window region.
 				Color c = bmp.GetPixel(1,1);
 				regP = startWD.BmpRgn(bmp,Color.FromArgb((int)c.A,(int)c.R,(int)c.G,(int)c.B));
+				bmp.Dispose();
 			}
 			else
 				regP = startWD.BmpRgn(new Bitmap(200,200),Color.FromArgb(0,255,255,255));
@@ -759,13 +760,14 @@ namespace jaltevio.page
 		}
 		private void Start_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			// Every process named "xPad" is given up to 1 s to exit and is then killed.
+			// Every process named "xPad" is asked to close, given up to 1 s to exit, and is then
+			// killed if it is still running.
 			Process[] p = Process.GetProcessesByName("xPad");
 			foreach(Process p1 in p)
 			{
-				p1.WaitForExit(1000);
 				p1.CloseMainWindow();
-				p1.Kill();
+				if(!p1.WaitForExit(1000))
+					p1.Kill();
 			}
 		}
 
@@ -788,6 +790,7 @@ namespace jaltevio.page
 			{
 				RegistryKey regK = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\xxCS\Pad\Start");
 				regK.SetValue("LastUpDate",DateTime.Now.Ticks);
+				regK.Close();
 
 				if(up.GetUpList()==1)
 				{

@@ -185,6 +185,8 @@ namespace xPad.Tests
 				File.WriteAllBytes(gb, Encoding.GetEncoding("gb2312").GetBytes("中文便签\r\nline2"));
 				var utf = Path.Combine(dir, "utf.txt");
 				File.WriteAllText(utf, "ünïcode", new UTF8Encoding(true));
+				var upper = Path.Combine(dir, "B.RTF");
+				File.Copy(rtf, upper);
 
 				var m = Pad();
 				Ui.Answer(Ui.File(rtf, 2));
@@ -192,11 +194,12 @@ namespace xPad.Tests
 				Assert.EndsWith("a.rtf", Pages(m)[1].Text);
 				Assert.Equal("hello rtf", m.CurPad.Text.Trim());
 
-				var drop = new DataObject(DataFormats.FileDrop, new[] { gb, utf });
+				var drop = new DataObject(DataFormats.FileDrop, new[] { gb, utf, upper });
 				Ui.Call(m, "rtxt_DragDrop", m.CurPad, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link));
-				Assert.Equal(4, Pages(m).Length);
+				Assert.Equal(5, Pages(m).Length);
 				Assert.Equal("中文便签\nline2\n", Box(m, Pages(m)[2]).Text);
 				Assert.Equal("ünïcode\n", Box(m, Pages(m)[3]).Text);
+				Assert.Equal("hello rtf", Box(m, Pages(m)[4]).Text.Trim());
 				m.Dispose();
 			});
 		}

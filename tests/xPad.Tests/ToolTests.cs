@@ -202,6 +202,11 @@ namespace xPad.Tests
 				Ui.Answer(KeyDialog("key1", "enc.bin", "dec.txt"));
 				Click(m, "barFileDecrypt_Click");
 				Assert.Equal("secret file", File.ReadAllText("dec.txt"));
+				var inPlace = new jaltevio.util.Encrypt("key1");
+				inPlace.FileEncrypt("dec.txt");
+				Assert.Equal(File.ReadAllBytes("enc.bin"), File.ReadAllBytes("dec.txt"));
+				inPlace.FileDecrypt("dec.txt");
+				Assert.Equal("secret file", File.ReadAllText("dec.txt"));
 
 				string said = null;
 				Ui.Answer(KeyDialog("wrong", "enc.bin", "bad.txt"), Ui.Message(t => said = t));

@@ -13,6 +13,9 @@ using jaltevio.page;
 using Microsoft.Win32;
 using Xunit;
 
+// The test assembly's own file version, which the update check reads from a copy of it.
+[assembly: AssemblyFileVersion("1.9.0.0")]
+
 namespace xPad.Tests
 {
 	/// <summary>A static update site on 127.0.0.1, serving one folder.</summary>
@@ -104,11 +107,12 @@ namespace xPad.Tests
 				using (var site = new Site(Path.Combine(dir, "site")))
 				{
 					File.Copy(Path.Combine(Bin, "jaltevioutil.exe"), "old.exe");
-					File.WriteAllText(Path.Combine(site.Dir, "FileInformation.xml"), site.Info("new.txt 1.0.0.1", "old.exe 0.0.0.0"));
+					File.Copy(Path.Combine(Bin, "xPad.Tests.dll"), "mine.dll");
+					File.WriteAllText(Path.Combine(site.Dir, "FileInformation.xml"), site.Info("new.txt 1.0.0.1", "old.exe 0.0.0.0", "mine.dll 1.10.0.0"));
 					File.WriteAllText("FileInformation.xml", site.Info());
 					var s = new Start();
 					Ui.Call(s, "timer2_Tick", s, EventArgs.Empty);
-					Assert.Equal(new[] { "new.txt 0" }, Listed("updatelist.xml"));
+					Assert.Equal(new[] { "new.txt 0", "mine.dll 0" }, Listed("updatelist.xml"));
 					var log = File.ReadAllText("UpDate.log");
 					Assert.Contains("adds new.txt", log);
 					Assert.Contains("1.0.0.1", log);
@@ -197,13 +201,13 @@ namespace xPad.Tests
 		}
 
 		[Fact]
-		public void UpdateClosesARunningXPad()
+		public void UpdateClosesEveryRunningXPad()
 		{
 			var dir = Ui.TempDir();
-			var pad = Process.Start(new ProcessStartInfo("mono", Path.Combine(Bin, "xPad.exe")) { WorkingDirectory = dir, UseShellExecute = false });
+			var pads = new[] { 0, 1 }.Select(i => Process.Start(new ProcessStartInfo("mono", Path.Combine(Bin, "xPad.exe")) { WorkingDirectory = dir, UseShellExecute = false })).ToArray();
 			Thread.Sleep(3000);
-			new Proc().KillProcess("xPad");
-			Assert.True(pad.WaitForExit(10000));
+			Assert.True(new Proc().KillProcess("xPad"));
+			Assert.All(pads, pad => Assert.True(pad.WaitForExit(10000)));
 		}
 
 		[Fact]
