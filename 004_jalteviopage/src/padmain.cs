@@ -1417,7 +1417,9 @@ namespace jaltevio.page
 
 		private void barIn_Click(object sender, System.EventArgs e)
 		{
-			// The merge rereads the store file, so notes typed since the last save are saved first.
+			// The merge rereads the store file, so the notes are saved first, also when unchanged:
+			// before the first edit there is no store file to merge with.
+			isChange = true;
 			Save();
 			OpenFileDialog dlg=new OpenFileDialog();
 			dlg.Filter="xml文件 (*.xml)|*.xml";

@@ -246,6 +246,15 @@ namespace xPad.Tests
 				Assert.Equal(new[] { "A", "B", "A", "B", "C" }, Pages(m).Select(p => Box(m, p).Text.TrimEnd()).ToArray());
 				Assert.Equal(new[] { "0", "1", "2", "3", "4" }, Pages(m).Select(p => p.Tag.ToString()).ToArray());
 				m.Dispose();
+
+				// At a first start, before any edit, there is no store yet.
+				string said = null;
+				m = Pad();
+				Ui.Answer(Ui.File(backup), Ui.Message(t => said = t));
+				Click(m, "barIn_Click");
+				Assert.Null(said);
+				Assert.Equal(new[] { "A", "B", "" }, Pages(m).Select(p => Box(m, p).Text.TrimEnd()).ToArray());
+				m.Dispose();
 			});
 		}
 
