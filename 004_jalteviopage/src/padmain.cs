@@ -929,10 +929,11 @@ namespace jaltevio.page
             myDataTable.Columns.Add("Lock");
             myDataTable.Columns.Add("Info");
 				
-			// The columns are added before this check but nothing is written when nothing changed,
-			// so the store file keeps its last saved content. Every edit path has to set isChange
-			// for its change to be saved.
-			if(!isChange) return;
+			// The columns are added before this check but nothing is written when nothing changed
+			// and the store file exists, so it keeps its last saved content. Before the first edit
+			// the store is written anyway, so backup and import have a file to read. Every edit
+			// path has to set isChange for its change to be saved.
+			if(!isChange && File.Exists(filename)) return;
 			DataRow dr;
 			RichTextBox[] pads = new RichTextBox[rtxts.Count];
 			try
@@ -1417,9 +1418,7 @@ namespace jaltevio.page
 
 		private void barIn_Click(object sender, System.EventArgs e)
 		{
-			// The merge rereads the store file, so the notes are saved first, also when unchanged:
-			// before the first edit there is no store file to merge with.
-			isChange = true;
+			// The merge rereads the store file, so notes typed since the last save are saved first.
 			Save();
 			OpenFileDialog dlg=new OpenFileDialog();
 			dlg.Filter="xml文件 (*.xml)|*.xml";
