@@ -85,7 +85,7 @@ namespace jaltevio.page
 		static void Main()
 		{
 			Proc proc = new Proc();
-			int flag = proc.GetStatic();
+			int flag = proc.GetStatus();
 			if(flag == 1)
 			{
 				UpdateUtil up = new UpdateUtil();
@@ -95,7 +95,7 @@ namespace jaltevio.page
 					return;
 				}
 				up.GetUpList(0);
-				flag = proc.GetStatic();
+				flag = proc.GetStatus();
 			}
 			if(flag != 3)
 			{

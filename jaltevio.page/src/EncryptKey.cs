@@ -28,7 +28,7 @@ namespace jaltevio.page
 			InitializeComponent();
 			this.owner = owner;
 			this.type = type;
-			owner.EncryptStatic = false;
+			owner.EncryptStatus = false;
 			this.Text = (type=="file" ? "文件" : "文本") + (action=="Encrypt" ? "加密" : "解密");
 			if(type!="file")
 			{
@@ -181,7 +181,7 @@ namespace jaltevio.page
 			owner.EncryptKey = txtKey.Text;
 			owner.EncryptInFile = txtIn.Text;
 			owner.EncryptOutFile = txtOut.Text;
-			owner.EncryptStatic = true;
+			owner.EncryptStatus = true;
 			this.DialogResult = DialogResult.OK;
 		}
 	}

@@ -77,7 +77,7 @@ namespace jaltevio.page
 			}
 		}
 		//判断update是否存在文件 返回值：1-要更新 2-不需要 3-有更新
-		public int GetStatic()
+		public int GetStatus()
 		{
 			int flag = 0;
 			if(!System.IO.File.Exists(filename))

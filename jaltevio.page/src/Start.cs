@@ -28,7 +28,7 @@ namespace jaltevio.page
 		private Point mousePosition;
 		private DockType docktype;
 		private TrigonDir trigondir;
-		private string sharptype;
+		private string shapetype;
 		private Size recSize;
 		private int capWidth;
 		private int showWidth;
@@ -66,7 +66,7 @@ namespace jaltevio.page
 			//
 			InitializeComponent();
 			DockInit();
-			ChangeSharp(docktype);
+			ChangeShape(docktype);
 			DateTime dt1 = new DateTime(2000,1,1);
 			DateTime dt2 = new DateTime(2000,1,2);
 			// LastUpDate holds DateTime.Ticks saved by timer2_Tick, or 0 when it was never saved.
@@ -240,7 +240,7 @@ namespace jaltevio.page
 		/// Sets the shape for a dock type and sizes the form: a triangle in the corners, a strip
 		/// along an edge, the picture (bmppath) when not docked.
 		/// </summary>
-		private void ChangeSharp(DockType type)
+		private void ChangeShape(DockType type)
 		{
 			// The picture's fallback draws this triangle, so it always holds a valid direction.
 			trigondir = TrigonDir.LeftTop;
@@ -248,29 +248,29 @@ namespace jaltevio.page
 			{
 				case DockType.LeftTop:
 				case DockType.RightTop:
-					sharptype = "t";
+					shapetype = "t";
 					if(type==DockType.RightTop)
 						trigondir = TrigonDir.RightTop;
 					Size = new Size(frmWidth,frmWidth);
 					break;
 				case DockType.Left:
 				case DockType.Right:
-					sharptype = "r";
+					shapetype = "r";
 					recSize = new Size(frmWidth,frmHeight);
 					Size = recSize;
 					break;
 				case DockType.Top:
-					sharptype = "r";
+					shapetype = "r";
 					recSize = new Size(frmHeight,frmWidth);
 					Size = recSize;
 					break;
 				default:
-					sharptype = "p";
+					shapetype = "p";
 					break;
 			}
-			winsharp();
+			winshape();
 		}
-		private void winsharp()
+		private void winshape()
 		{
 			if(File.Exists(bmppath))
 			{
@@ -284,12 +284,12 @@ namespace jaltevio.page
 			else
 				regP = startWD.BmpRgn(new Bitmap(200,200),Color.FromArgb(0,255,255,255));
 			BackgroundImage = null;
-			if(sharptype=="t")
+			if(shapetype=="t")
 			{
 				regT = startWD.Trigon(trigondir,frmWidth);
 				Region = regT;
 			}
-			else if(sharptype=="r")
+			else if(shapetype=="r")
 			{
 				regR = startWD.Rectangle(recSize);
 				Region = regR;
@@ -502,7 +502,7 @@ namespace jaltevio.page
 			// Close), before the exit kills the process.
 			regK.Close();
 			regK = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\xxCS\Pad\Main");
-			regK.SetValue("opacity",main.Frmopacity);
+			regK.SetValue("opacity",main.FrmTransparency);
 			regK.SetValue("width",main.Width);
 			regK.SetValue("height",main.Height);
 			regK.Close();
@@ -616,12 +616,12 @@ namespace jaltevio.page
 						docktype = DockType.Right;
 					else
 						docktype = DockType.Other;
-					ChangeSharp(docktype);
+					ChangeShape(docktype);
 				}
 				else if(docktype!=DockType.Other)
 				{
 					docktype = DockType.Other;
-					ChangeSharp(docktype);
+					ChangeShape(docktype);
 				}
 				//左边
 				if(docktype == DockType.Left && Left < capWidth && !isIn)

@@ -93,7 +93,7 @@ namespace jaltevio.page
 		}
 
 		//刷新：TabControl 按下标顺序只显示未隐藏的页
-		public void Brush()
+		public void Refresh()
 		{
 			int pos = 0;
 			//移除时不选中任何页（Mono 移除选中的最后一页时出错），之后再选回

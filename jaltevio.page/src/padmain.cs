@@ -87,7 +87,7 @@ namespace jaltevio.page
 		private replace dlgReplace;
 		private find dlgFind;
 		private format dlgFormat;
-		private TabPageManager pagemanger;
+		private TabPageManager pagemanager;
 		private System.Windows.Forms.ContextMenu contextMenu_Color;
 		private System.Windows.Forms.MenuItem menuItem1;
 		private System.Windows.Forms.MenuItem barStringEncrypt;
@@ -107,13 +107,13 @@ namespace jaltevio.page
 
 
 		string filename = Application.StartupPath + "\\Collector.xml";
-		int opacity = 0;
+		int transparency = 0;
 		bool isChange = false;
 		Color curColor = Color.Black;
 		string encryptkey = "";
 		string encryptinfile = "";
 		string encryptoutfile = "";
-		bool encryptstatic = false;
+		bool encryptstatus = false;
 		private static string _rename = "便签";
 
 		public static string newName
@@ -132,10 +132,10 @@ namespace jaltevio.page
 			}
 		}	
 	
-		public int Frmopacity
+		public int FrmTransparency
 		{
-			get{ return opacity ;}
-			set{ opacity=value; }
+			get{ return transparency ;}
+			set{ transparency=value; }
 		}	
 
 		protected Font SelectFont
@@ -186,10 +186,10 @@ namespace jaltevio.page
 			set{ encryptoutfile = value; }
 		}
 
-		public bool EncryptStatic
+		public bool EncryptStatus
 		{
-			get{ return encryptstatic; }
-			set{ encryptstatic = value; }
+			get{ return encryptstatus; }
+			set{ encryptstatus = value; }
 		}
 		
 		public padmain()
@@ -198,7 +198,7 @@ namespace jaltevio.page
 			// Windows 窗体设计器支持所必需的
 			//
 			InitializeComponent();
-			pagemanger = new TabPageManager(tabCtr);
+			pagemanager = new TabPageManager(tabCtr);
 			Init();
 		}
 
@@ -829,7 +829,7 @@ namespace jaltevio.page
 			ReadInfo();
 			// The form always starts with at least one page, even when the store is missing or
 			// empty.
-			if( pagemanger.TabCount==0 )
+			if( pagemanager.TabCount==0 )
 			{
 				TxtAssiInfo tai = new TxtAssiInfo("");
 				CreateNewPage("",tai);
@@ -837,17 +837,17 @@ namespace jaltevio.page
 
 			getCurTxt();
 			Microsoft.Win32.RegistryKey aKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\xxCS\\Pad\\Main",true);
-			opacity = 0;
+			transparency = 0;
 			if(aKey!=null)
 			{
 				// The registry holds transparency as a percentage. Width and height are read as
 				// Int16, so values above 32767 throw.
-				if(aKey.GetValue("opacity")!=null) opacity = Convert.ToInt16(aKey.GetValue("opacity"));
+				if(aKey.GetValue("opacity")!=null) transparency = Convert.ToInt16(aKey.GetValue("opacity"));
 				if(aKey.GetValue("width")!=null) Width = (Int16)Convert.ToInt16(aKey.GetValue("width"));
 				if(aKey.GetValue("height")!=null) Height = (Int16)Convert.ToInt16(aKey.GetValue("height"));
 				aKey.Close();
 			}
-			switch(opacity)
+			switch(transparency)
 			{
 				case 25:bar25.Checked = true;
 						break;
@@ -862,7 +862,7 @@ namespace jaltevio.page
 			}
 			// The stored value is transparency, not opacity. For example, 25 gives Opacity
 			// (100-25)/100 = 0.75, and 0 gives fully opaque. Loading counts as no change.
-			this.Opacity = (double)(100-opacity)/100;
+			this.Opacity = (double)(100-transparency)/100;
 			isChange = false;
 
 		}
@@ -906,8 +906,8 @@ namespace jaltevio.page
 				}
 				// Visibility and the hidden list are refreshed once after all rows are loaded, not
 				// once per page.
-				pagemanger.Brush();
-				BrushHideList();
+				pagemanager.Refresh();
+				RefreshHideList();
 			}
 			catch(Exception e)
 			{
@@ -939,10 +939,10 @@ namespace jaltevio.page
 			try
 			{
 				int i=0;
-				// Rows are written in the order pagemanger returns its pages, not tab-control
-				// order. Hidden pages are included because pagemanger still holds them. The array
-				// is sized from rtxts, so rtxts and pagemanger must list the same pages.
-				foreach(TabPage aPage in pagemanger.GetTabPages() )
+				// Rows are written in the order pagemanager returns its pages, not tab-control
+				// order. Hidden pages are included because pagemanager still holds them. The array
+				// is sized from rtxts, so rtxts and pagemanager must list the same pages.
+				foreach(TabPage aPage in pagemanager.GetTabPages() )
 				{
 					pads[i] = (RichTextBox)rtxts[aPage];
 					i++;
@@ -981,7 +981,7 @@ namespace jaltevio.page
 
 			// A blank title becomes the default name plus the current page count. For example,
 			// with 3 pages the new one is named "便签3".
-			if(tai.title.Trim().Equals("")) tai.title = "便签"+pagemanger.TabCount.ToString();
+			if(tai.title.Trim().Equals("")) tai.title = "便签"+pagemanager.TabCount.ToString();
 			TxtAssiInfo ttt = new TxtAssiInfo("");
 			ttt = tai;
 
@@ -1039,9 +1039,9 @@ namespace jaltevio.page
 			// up through this map.
 			rtxts.Add(tabPage,rtxt);
 			curTxt = rtxt;
-			// The page is registered with pagemanger last. pagemanger decides visibility, so a
+			// The page is registered with pagemanager last. pagemanager decides visibility, so a
 			// page created hidden is still added to tabCtr first.
-			pagemanger.Add(tabPage,tai.ishide);
+			pagemanager.Add(tabPage,tai.ishide);
 			return tabPage;
 		}
 	
@@ -1113,9 +1113,9 @@ namespace jaltevio.page
 			{
 				// The current box is found by name among the tab's controls, not taken straight
 				// from rtxts.
-				string aStr = ((RichTextBox)rtxts[tabCtr.SelectedTab]).Name;
-				int bb =ControlIndex(tabCtr.SelectedTab.Controls,aStr);
-				curTxt=(RichTextBox)tabCtr.SelectedTab.Controls[bb];
+				string name = ((RichTextBox)rtxts[tabCtr.SelectedTab]).Name;
+				int index =ControlIndex(tabCtr.SelectedTab.Controls,name);
+				curTxt=(RichTextBox)tabCtr.SelectedTab.Controls[index];
 				curTxt.Focus();
 			}
 			catch(Exception e)
@@ -1140,8 +1140,8 @@ namespace jaltevio.page
 		private void HideShowPage(TabPage page,bool hide)
 		{
 			SetAssiInfo(page,null,hide,null);
-			pagemanger.Brush();
-			BrushHideList();
+			pagemanager.Refresh();
+			RefreshHideList();
 		}
 
 		//导入合并数据
@@ -1279,7 +1279,7 @@ namespace jaltevio.page
 		}
 
 		//刷新隐藏列表
-		private void BrushHideList()
+		private void RefreshHideList()
 		{
 			contextMenu_List.MenuItems.Clear();
 
@@ -1290,7 +1290,7 @@ namespace jaltevio.page
 
 			// The separator is added only when something is hidden. Otherwise "全部显示" stays
 			// disabled.
-			if(pagemanger.HideCount>0)
+			if(pagemanager.HideCount>0)
 			{
 				aMenu=new MenuItem();
 				aMenu.Text = "-";
@@ -1302,9 +1302,9 @@ namespace jaltevio.page
 			}
 
 			int i=0;
-			foreach(TabPage aPage in pagemanger.GetTabPages() )
+			foreach(TabPage aPage in pagemanager.GetTabPages() )
 			{
-				if(pagemanger.GetHideAttr(aPage.Tag))
+				if(pagemanager.GetHideAttr(aPage.Tag))
 				{
 					aMenu=new MenuItem();
 					// The index in the label is the one barList_Click parses back.
@@ -1319,7 +1319,7 @@ namespace jaltevio.page
 		//获取TabCtrl下标值
 		private int GetTabCtrIndex(int index)
 		{
-			// Each tab's Tag holds its pagemanger index as text. If no tab matches, 0 is returned,
+			// Each tab's Tag holds its pagemanager index as text. If no tab matches, 0 is returned,
 			// so the first tab gets selected.
 			for( int i=0;i<tabCtr.TabPages.Count;i++ )
 				if( int.Parse(tabCtr.TabPages[i].Tag.ToString())==index  ) return i;
@@ -1430,7 +1430,7 @@ namespace jaltevio.page
 				tabCtr.SelectedIndex = -1;
 				tabCtr.TabPages.Clear();
 				rtxts.Clear();
-				pagemanger.Clear();
+				pagemanager.Clear();
 				ReadInfo();
 			}
 		}
@@ -1542,8 +1542,8 @@ namespace jaltevio.page
 			try
 			{
 				restr = Convert.ToString (XxUtil.CaluFun(txtstr));
-				caluval aa = new caluval( txtstr,restr );
-				aa.ShowDialog();
+				caluval dlg = new caluval( txtstr,restr );
+				dlg.ShowDialog();
 			}
 			catch
 			{
@@ -1560,7 +1560,7 @@ namespace jaltevio.page
 			EncryptKey = "";
 			EncryptKey key=new EncryptKey(this,"file","Encrypt");
 			key.ShowDialog();
-			if(!EncryptStatic) return;
+			if(!EncryptStatus) return;
 			Encrypt enc=new Encrypt(EncryptKey); 
 			//加密文件
 			try
@@ -1582,7 +1582,7 @@ namespace jaltevio.page
 			EncryptKey = "";
 			EncryptKey key=new EncryptKey(this,"file","Decrypt");
 			key.ShowDialog();
-			if(!EncryptStatic) return;
+			if(!EncryptStatus) return;
 			Encrypt enc=new Encrypt(EncryptKey); 
 			//解密文件
 			try
@@ -1630,41 +1630,41 @@ namespace jaltevio.page
 
 		private void barTm_Click(object sender, System.EventArgs e)
 		{
-			int a;
-			MenuItem mm=(MenuItem)sender;
+			int percent;
+			MenuItem item=(MenuItem)sender;
 			// The level is chosen by the menu text, so the labels and these case strings must
 			// match exactly. Any other text means opaque.
-			switch(mm.Text)
+			switch(item.Text)
 			{
-				case "透明度 90%":a = 90;
+				case "透明度 90%":percent = 90;
 					bar90.Checked=true;
 					bar75.Checked=false;
 					bar50.Checked=false;
 					bar25.Checked=false;
 					bar0.Checked=false;
 					break;
-				case "透明度 75%" : a = 75;
+				case "透明度 75%" : percent = 75;
 					bar90.Checked=false;
 					bar75.Checked=true;
 					bar50.Checked=false;
 					bar25.Checked=false;
 					bar0.Checked=false;
 					break;
-				case "透明度 50%" : a = 50;
+				case "透明度 50%" : percent = 50;
 					bar90.Checked=false;
 					bar75.Checked=false;
 					bar50.Checked=true;
 					bar25.Checked=false;
 					bar0.Checked=false;
 					break;
-				case "透明度 25%" : a = 25;
+				case "透明度 25%" : percent = 25;
 					bar90.Checked=false;
 					bar75.Checked=false;
 					bar50.Checked=false;
 					bar25.Checked=true;
 					bar0.Checked=false;
 					break;
-				default: a = 0;
+				default: percent = 0;
 					bar90.Checked=false;
 					bar75.Checked=false;
 					bar50.Checked=false;
@@ -1672,11 +1672,11 @@ namespace jaltevio.page
 					bar0.Checked=true;
 					break;
 			}
-			mm.Checked =true;
-			Frmopacity = a;
+			item.Checked =true;
+			FrmTransparency = percent;
 			// The same transparency-to-opacity rule as at start-up applies here. For example, 90%
 			// gives 0.10.
-			this.Opacity = (double)(100-a)/100;
+			this.Opacity = (double)(100-percent)/100;
 
 		}
 
@@ -1687,28 +1687,28 @@ namespace jaltevio.page
 			if( aMenu.Text.IndexOf("全部显示")!=-1)
 			{
 				int i =0;
-				foreach(TabPage aPage in pagemanger.GetTabPages())
+				foreach(TabPage aPage in pagemanager.GetTabPages())
 				{
-					if(pagemanger.GetHideAttr(aPage.Tag))
+					if(pagemanager.GetHideAttr(aPage.Tag))
 					{
-						pagemanger.SetHide(aPage.Tag,false);
+						pagemanager.SetHide(aPage.Tag,false);
 						aTxtAssiInfo = (TxtAssiInfo)((RichTextBox)rtxts[aPage]).Tag;
 						aTxtAssiInfo.ishide = false;
 						((RichTextBox)rtxts[aPage]).Tag = aTxtAssiInfo;
 					}
 					i++;
 				}
-				pagemanger.Brush();
-				BrushHideList();
+				pagemanager.Refresh();
+				RefreshHideList();
 			}
 			else
 			{
 				int n= int.Parse( aMenu.Text.Substring(0,aMenu.Text.IndexOf(" ")) );
 				contextMenu_List.MenuItems.Remove(aMenu);
-				// The hide flag is cleared in pagemanger here and again on the note's info by
+				// The hide flag is cleared in pagemanager here and again on the note's info by
 				// HideShowPage, so the tab strip and the saved Hide column stay in step.
-				pagemanger.SetHide(n,false);
-				HideShowPage(pagemanger.GetTabPage(n),false);
+				pagemanager.SetHide(n,false);
+				HideShowPage(pagemanager.GetTabPage(n),false);
 				tabCtr.SelectedIndex = GetTabCtrIndex(n);
 			}
 			isChange = true;
@@ -1746,7 +1746,7 @@ namespace jaltevio.page
 			re.ShowDialog();
 			tabCtr.SelectedTab.Text = newName ;
 			SetAssiInfo( tabCtr.SelectedTab ,newName,null,null);
-			pagemanger.SetPage (tabCtr.SelectedTab.Tag ,tabCtr.SelectedTab);
+			pagemanager.SetPage (tabCtr.SelectedTab.Tag ,tabCtr.SelectedTab);
 			isChange = true;
 		}
 
@@ -1754,7 +1754,7 @@ namespace jaltevio.page
 		{
 			int i = tabCtr.SelectedIndex ;
 			TabPage aTp = tabCtr.SelectedTab ;
-			// The stopwatch tab is not in rtxts or pagemanger, so it is only removed from the tab
+			// The stopwatch tab is not in rtxts or pagemanager, so it is only removed from the tab
 			// control.
 			if( tabCtr.SelectedTab.Name == "tabPage_Second" )
 			{
@@ -1775,12 +1775,12 @@ namespace jaltevio.page
 			// Nothing is selected while the page goes: Mono fails to remove the selected last page.
 			tabCtr.SelectedIndex = -1;
 			tabCtr.TabPages.Remove(aTp);
-			pagemanger.RemoveAt( aTp.Tag );
+			pagemanager.RemoveAt( aTp.Tag );
 			// The hidden list names pages by their index, which RemoveAt has just renumbered.
-			BrushHideList();
+			RefreshHideList();
 			// If deleting or hiding leaves no visible page, a fresh empty note is created so the
 			// form is never empty.
-			if(pagemanger.ShowCount==0 )
+			if(pagemanager.ShowCount==0 )
 			{
 				TxtAssiInfo tt =new TxtAssiInfo("");
 				CreateNewPage("",tt);
@@ -1804,9 +1804,9 @@ namespace jaltevio.page
 		{
 			int i = tabCtr.SelectedIndex ;
 			TabPage aTp = tabCtr.SelectedTab ;
-			pagemanger.SetHide( aTp.Tag,true );
+			pagemanager.SetHide( aTp.Tag,true );
 			HideShowPage(aTp,true);
-			if(pagemanger.ShowCount==0 )
+			if(pagemanager.ShowCount==0 )
 			{
 				TxtAssiInfo tt =new TxtAssiInfo("");
 				CreateNewPage("",tt);
@@ -1826,7 +1826,7 @@ namespace jaltevio.page
 			EncryptKey = "";
 			EncryptKey key=new EncryptKey( this,"str","Encrypt" );
 			key.ShowDialog();
-			if(!EncryptStatic) return;
+			if(!EncryptStatus) return;
 			Encrypt enc=new Encrypt(EncryptKey); 
 			//加密文本
 			string textstr = replacetotxt(curTxt.Rtf);
@@ -1856,7 +1856,7 @@ namespace jaltevio.page
 			EncryptKey = "";
 			EncryptKey key=new EncryptKey( this,"str","Decrypt" );
 			key.ShowDialog();
-			if(!EncryptStatic) return;
+			if(!EncryptStatus) return;
 			Encrypt enc=new Encrypt(EncryptKey); 
 			//解密文本
 			string textstr = curTxt.Text;
@@ -1934,9 +1934,9 @@ namespace jaltevio.page
 		{
 			InitFormat();
 			// Copy and cut are enabled only while text is selected.
-			bool aa = curTxt.SelectionLength > 0 ;
-			barCopy.Enabled = aa;
-			barCut.Enabled = aa;
+			bool hasSelection = curTxt.SelectionLength > 0 ;
+			barCopy.Enabled = hasSelection;
+			barCut.Enabled = hasSelection;
 		}
 
 		private void rtxt_TextChanged(object sender, System.EventArgs e)
@@ -2000,22 +2000,22 @@ namespace jaltevio.page
 		{
 			if(e.Button == MouseButtons.Left)
 			{
-				int aa,bb;
+				int offsetTop,offsetLeft;
 				if(toolBar.Visible)
 				{
 					// With the toolbar shown, the frame border, caption and 20 pixels for the
 					// toolbar are subtracted so the grab point stays under the cursor. In
 					// borderless mode no offset is needed.
-					aa = SystemInformation.FrameBorderSize.Height + SystemInformation.CaptionHeight + 20;
-					bb = SystemInformation.FrameBorderSize.Width ;
+					offsetTop = SystemInformation.FrameBorderSize.Height + SystemInformation.CaptionHeight + 20;
+					offsetLeft = SystemInformation.FrameBorderSize.Width ;
 				}
 				else
 				{
-					aa = 0;
-					bb = 0;
+					offsetTop = 0;
+					offsetLeft = 0;
 				}
-				this.Left = Cursor.Position.X - mousePosition.X - bb ;
-				this.Top = Cursor.Position.Y - mousePosition.Y - aa;
+				this.Left = Cursor.Position.X - mousePosition.X - offsetLeft ;
+				this.Top = Cursor.Position.Y - mousePosition.Y - offsetTop;
 			}
 
 

@@ -39,7 +39,7 @@ namespace xPad.Tests
 
 		public static TabPage[] Pages(padmain m)
 		{
-			return Ui.Get<TabPageManager>(m, "pagemanger").GetTabPages();
+			return Ui.Get<TabPageManager>(m, "pagemanager").GetTabPages();
 		}
 
 		public static RichTextBox Box(padmain m, TabPage page)

@@ -218,7 +218,7 @@ namespace xPad.Tests
 				Click(m, "barFileEncrypt_Click");
 				Assert.Equal("请输入密钥", said);
 				Assert.True(stayed);
-				Assert.False(m.EncryptStatic);
+				Assert.False(m.EncryptStatus);
 				m.Dispose();
 			});
 		}
@@ -260,7 +260,7 @@ namespace xPad.Tests
 				var m = Pad();
 				Ui.Call(m, "barTm_Click", Ui.Get<MenuItem>(m, "bar90"), EventArgs.Empty);
 				Assert.Equal(0.1, m.Opacity, 2);
-				Assert.Equal(90, m.Frmopacity);
+				Assert.Equal(90, m.FrmTransparency);
 				Ui.Call(m, "barTm_Click", Ui.Get<MenuItem>(m, "bar0"), EventArgs.Empty);
 				Assert.Equal(1.0, m.Opacity, 2);
 				Assert.False(Ui.Get<MenuItem>(m, "bar90").Checked);
