@@ -50,9 +50,9 @@ namespace jaltevio.util {
         public string MD5Encrypt(string strText) {
             MD5 m5 = new MD5CryptoServiceProvider();
             //get hash result after compute it
-            byte[] inputBye = m5.ComputeHash(Encoding.Default.GetBytes(strText));
+            byte[] inputBytes = m5.ComputeHash(Encoding.Default.GetBytes(strText));
 
-            return Encoding.Default.GetString(inputBye);
+            return Encoding.Default.GetString(inputBytes);
         }
         /// <summary>
         /// MD5解密(不可逆)
@@ -60,9 +60,9 @@ namespace jaltevio.util {
         public string MD5Decrypt(string strText) {
             MD5 m5 = new MD5CryptoServiceProvider();
             //get hash result after compute it
-            byte[] inputBye = m5.TransformFinalBlock(Encoding.Default.GetBytes(strText),0,strText.Length);
+            byte[] inputBytes = m5.TransformFinalBlock(Encoding.Default.GetBytes(strText),0,strText.Length);
             
-            return Encoding.Default.GetString(inputBye);
+            return Encoding.Default.GetString(inputBytes);
         }
         #region 文件操作
         /// <summary>
@@ -172,10 +172,10 @@ namespace jaltevio.util {
             try {
                 rgbKey = Encoding.UTF8.GetBytes(sKey.Substring(0,8));
                 DESCryptoServiceProvider dsp = new DESCryptoServiceProvider();
-                byte[] inputBye = Encoding.UTF8.GetBytes(strText);
+                byte[] inputBytes = Encoding.UTF8.GetBytes(strText);
                 MemoryStream ms = new MemoryStream();
                 CryptoStream cs = new CryptoStream(ms, dsp.CreateEncryptor(rgbKey, rgbIV), CryptoStreamMode.Write);
-                cs.Write(inputBye, 0, inputBye.Length);
+                cs.Write(inputBytes, 0, inputBytes.Length);
                 cs.FlushFinalBlock();
                 return Convert.ToBase64String(ms.ToArray());
             }
@@ -191,13 +191,13 @@ namespace jaltevio.util {
             byte[] rgbKey = null;
             byte[] rgbIV =  Encoding.UTF8.GetBytes(sIv);
             try {
-                byte[] inputBye = Convert.FromBase64String(strText);
+                byte[] inputBytes = Convert.FromBase64String(strText);
                 rgbKey = Encoding.UTF8.GetBytes(sKey.Substring(0, 8));
                 DESCryptoServiceProvider dsp = new DESCryptoServiceProvider();
                 MemoryStream ms = new MemoryStream();
                 CryptoStream cs = new CryptoStream(ms, dsp.CreateDecryptor(rgbKey, rgbIV), CryptoStreamMode.Write);
 
-                cs.Write(inputBye, 0, inputBye.Length);
+                cs.Write(inputBytes, 0, inputBytes.Length);
                 cs.FlushFinalBlock();
                 Encoding encoding = new UTF8Encoding();
                 return encoding.GetString(ms.ToArray());
