@@ -97,10 +97,8 @@ namespace XPadUpdater
             File.Delete(tmppath + "\\" + fname);
           }
         }
-        catch(Exception s)
+        catch
         {
-          string error;
-          error = s.ToString();
           bMoveFail = true;
         }
       }
@@ -119,7 +117,6 @@ namespace XPadUpdater
       }
       
       //Restart Pad
-      Process p = new Process();
       bool IsPadRunning = false;
       try
       {
@@ -144,7 +141,7 @@ namespace XPadUpdater
           start.WorkingDirectory = Directory.GetCurrentDirectory();
           try
           {
-            Process pp = Process.Start( start );
+            Process.Start( start );
           }
           catch
           {
@@ -164,7 +161,6 @@ namespace XPadUpdater
 
     private static bool KillProcess(string processName)
     {
-      Process myProc = new Process();
       try
       {
         foreach (Process closeWindow in Process.GetProcessesByName(processName))
@@ -176,9 +172,8 @@ namespace XPadUpdater
           }
         }
       }
-      catch(Exception e)
+      catch
       {
-        string error = e.ToString();
         return false;
       }
       return false; 

@@ -41,7 +41,6 @@ namespace jaltevio.page
 		public bool KillProcess(string processName)
 		{
 			//关闭进程
-			Process myProcess = new Process();
 			try
 			{
 				Process[] myProcesses = Process.GetProcessesByName(processName);
@@ -58,9 +57,8 @@ namespace jaltevio.page
 				}
 				return myProcesses.Length > 0;
 			}
-			catch(Exception e)
+			catch
 			{
-				e.ToString();
 				return false;
 			}
 		}
@@ -84,7 +82,7 @@ namespace jaltevio.page
 				flag = 1;
 			else
 			{
-				if(DateTime.Now.Ticks - System.IO.File.GetCreationTime(filename).Ticks > 86400000L*10000)
+				if(DateTime.Now.Ticks - System.IO.File.GetCreationTime(filename).Ticks > TimeSpan.TicksPerDay)
 					flag = 1;
 				else
 				{
@@ -92,7 +90,7 @@ namespace jaltevio.page
 					{
 
 						DataSet ds = new DataSet();
-						ds.ReadXml("updatelist.xml");
+						ds.ReadXml(filename);
 						if(ds.Tables["files"] == null || ds.Tables["files"].Select("flag=0").Length == 0)
 							flag = 2;
 						else

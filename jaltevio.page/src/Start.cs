@@ -67,14 +67,10 @@ namespace jaltevio.page
 			InitializeComponent();
 			DockInit();
 			ChangeShape(docktype);
-			DateTime dt1 = new DateTime(2000,1,1);
-			DateTime dt2 = new DateTime(2000,1,2);
 			// LastUpDate holds DateTime.Ticks saved by timer2_Tick, or 0 when it was never saved.
 			// The update check is armed only if more than one day (864,000,000,000 ticks) has
 			// passed since then, so with 0 it always runs.
-			long ticksNow = DateTime.Now.Ticks;
-			long ticks = dt2.Ticks - dt1.Ticks;
-			if(ticksNow-LastUpDate > ticks)
+			if(DateTime.Now.Ticks-LastUpDate > TimeSpan.TicksPerDay)
 				timer2.Enabled = true;
 		}
 		#endregion
@@ -278,7 +274,7 @@ namespace jaltevio.page
 				// The pixel at (1,1) is taken as the transparent colour when the bitmap is turned
 				// into a window region.
 				Color c = bmp.GetPixel(1,1);
-				regP = startWD.BmpRgn(bmp,Color.FromArgb((int)c.A,(int)c.R,(int)c.G,(int)c.B));
+				regP = startWD.BmpRgn(bmp,Color.FromArgb(c.A,c.R,c.G,c.B));
 				bmp.Dispose();
 			}
 			else
@@ -596,21 +592,19 @@ namespace jaltevio.page
 				Left = Cursor.Position.X - mousePosition.X;
 				Top = Cursor.Position.Y - mousePosition.Y;
 				//单击鼠标（鼠标左击），移动，窗体划到屏幕边缘时收缩。
-				int capWidthtmp = capRang;
 				int WorkingAreaWidthBy = Screen.PrimaryScreen.WorkingArea.Width-capRang - 50;
-				int captop = capRang;
 				// The right-edge threshold sits 50 pixels further in than capRang, which allows
 				// for the tab's width. Corner tests come first so that being near both edges picks
 				// the corner type.
-				if(Left < capWidthtmp || Top < captop || Left>WorkingAreaWidthBy)
+				if(Left < capRang || Top < capRang || Left>WorkingAreaWidthBy)
 				{
-					if(Left < capWidthtmp && Top<captop)
+					if(Left < capRang && Top<capRang)
 						docktype = DockType.LeftTop;
-					else if(Left>WorkingAreaWidthBy && Top<captop)
+					else if(Left>WorkingAreaWidthBy && Top<capRang)
 						docktype = DockType.RightTop;
-					else if(Left < capWidthtmp)
+					else if(Left < capRang)
 						docktype = DockType.Left;
-					else if(Top < captop)
+					else if(Top < capRang)
 						docktype = DockType.Top;
 					else if(Left>WorkingAreaWidthBy)
 						docktype = DockType.Right;

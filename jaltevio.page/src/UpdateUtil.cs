@@ -150,9 +150,8 @@ namespace jaltevio.page
 				else
 					return 2;
 			}
-			catch(Exception e1)
+			catch
 			{
-				e1.ToString();
 				return 2;
 			}
 		}
@@ -332,14 +331,10 @@ namespace jaltevio.page
 				byte[] btArray = new byte[Httpresponse.ContentLength];
 				int Size = myStream.Read(btArray, 0, btArray.Length);
 
-				int currpage = 0;
-				int currsize = btArray.Length;
 				file = new FileStream(FileName, FileMode.Create, FileAccess.Write); 
 			
 				while (Size > 0) 
 				{
-					currpage += Size;
-
 					file.Write(btArray, 0,Size); 
 					Size = myStream.Read(btArray,0,Size);
 					System.Threading.Thread.Sleep(10); //每次读取后休息10毫秒，避免占用过多的CPU 

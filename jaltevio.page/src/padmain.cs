@@ -843,8 +843,8 @@ namespace jaltevio.page
 				// The registry holds transparency as a percentage. Width and height are read as
 				// Int16, so values above 32767 throw.
 				if(aKey.GetValue("opacity")!=null) transparency = Convert.ToInt16(aKey.GetValue("opacity"));
-				if(aKey.GetValue("width")!=null) Width = (Int16)Convert.ToInt16(aKey.GetValue("width"));
-				if(aKey.GetValue("height")!=null) Height = (Int16)Convert.ToInt16(aKey.GetValue("height"));
+				if(aKey.GetValue("width")!=null) Width = Convert.ToInt16(aKey.GetValue("width"));
+				if(aKey.GetValue("height")!=null) Height = Convert.ToInt16(aKey.GetValue("height"));
 				aKey.Close();
 			}
 			switch(transparency)
@@ -871,7 +871,6 @@ namespace jaltevio.page
 		private void ReadInfo()
 		{
 			DataSet myDataSet=new DataSet();          
-			TabPage page;
 			try
 			{
 				myDataSet.ReadXml(filename);
@@ -902,7 +901,7 @@ namespace jaltevio.page
 					tai.wrap = wrap;
 					tai.encrypt = encrypt;
 					tai.islock = islock;
-					page = CreateNewPage(info,tai);
+					CreateNewPage(info,tai);
 				}
 				// Visibility and the hidden list are refreshed once after all rows are loaded, not
 				// once per page.
@@ -982,15 +981,13 @@ namespace jaltevio.page
 			// A blank title becomes the default name plus the current page count. For example,
 			// with 3 pages the new one is named "便签3".
 			if(tai.title.Trim().Equals("")) tai.title = "便签"+pagemanager.TabCount.ToString();
-			TxtAssiInfo ttt = new TxtAssiInfo("");
-			ttt = tai;
 
 			rtxt.Dock = System.Windows.Forms.DockStyle.Fill;
 			rtxt.Location = new System.Drawing.Point(0, 0);
 			rtxt.Name = "rtxt"+count.ToString();
 			rtxt.Size = new System.Drawing.Size(458, 215);
 			rtxt.TabIndex = count;
-			rtxt.Tag = ttt;
+			rtxt.Tag = tai;
 			rtxt.ContextMenu = contextMenu_Edit;
 			rtxt.SelectionChanged += new EventHandler(rtxt_SelectionChanged);
 			rtxt.TextChanged+=new EventHandler(rtxt_TextChanged);
@@ -1050,14 +1047,12 @@ namespace jaltevio.page
 		{
 			// Mono's RichTextBox writes a character above U+00FF as \' and four hex digits, which no
 			// reader takes back; \uN? (N signed 16-bit) is read back.
-			string strs = System.Text.RegularExpressions.Regex.Replace(str,@"(?<!\\)\\'([0-9A-F]{4})",m => "\\u"+(short)Convert.ToInt32(m.Groups[1].Value,16)+"?");
-			return strs;
+			return System.Text.RegularExpressions.Regex.Replace(str,@"(?<!\\)\\'([0-9A-F]{4})",m => "\\u"+(short)Convert.ToInt32(m.Groups[1].Value,16)+"?");
 		}
 
 		private string replacetohtml(string str)
 		{
-			string strs = str;
-			return strs;
+			return str;
 		}
 		//初始化格式
 		protected void InitFormat()
@@ -1686,7 +1681,6 @@ namespace jaltevio.page
 			MenuItem aMenu=(MenuItem)sender;
 			if( aMenu.Text.IndexOf("全部显示")!=-1)
 			{
-				int i =0;
 				foreach(TabPage aPage in pagemanager.GetTabPages())
 				{
 					if(pagemanager.GetHideAttr(aPage.Tag))
@@ -1696,7 +1690,6 @@ namespace jaltevio.page
 						aTxtAssiInfo.ishide = false;
 						((RichTextBox)rtxts[aPage]).Tag = aTxtAssiInfo;
 					}
-					i++;
 				}
 				pagemanager.Refresh();
 				RefreshHideList();
@@ -1728,7 +1721,7 @@ namespace jaltevio.page
 			startinfo.WorkingDirectory=Directory.GetCurrentDirectory();
 			try
 			{
-				System.Diagnostics.Process process=System.Diagnostics.Process.Start(startinfo);
+				System.Diagnostics.Process.Start(startinfo);
 			}
 			catch
 			{

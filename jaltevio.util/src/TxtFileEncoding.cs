@@ -67,8 +67,7 @@ namespace jaltevio.util
 				long origPos = stream.Seek(0, SeekOrigin.Current);
 				stream.Seek(0, SeekOrigin.Begin);
 
-				int nByte=stream.ReadByte();
-				byte1=Convert.ToByte(nByte);
+				byte1=Convert.ToByte(stream.ReadByte());
 				byte2=Convert.ToByte(stream.ReadByte());
 				if (stream.Length >=3)
 				{
