@@ -62,13 +62,13 @@ namespace jaltevio.page
 				string filename = "",localname = "",localver = "",newver="",size="";
 				string remark="";
 				bool hasUp = false;
-				Hashtable htVer = new Hashtable();
+				Hashtable htFile = new Hashtable();
 				string strLastVer="";
 
-				StreamWriter file1 = System.IO.File.CreateText("UpDate.log");
-				file1.WriteLine("===============================================================================");
-				file1.WriteLine("                       《xPad 便签记事本》在线更新日志");
-				file1.WriteLine("===============================================================================");
+				StreamWriter log = System.IO.File.CreateText("UpDate.log");
+				log.WriteLine("===============================================================================");
+				log.WriteLine("                       《xPad 便签记事本》在线更新日志");
+				log.WriteLine("===============================================================================");
 				int no=0;
 
 				foreach(DataRow dr in dtFiles.Rows)
@@ -78,27 +78,27 @@ namespace jaltevio.page
 					{
 						no++;
 						remark=no.ToString()+"、"+ dr["remark"].ToString().Trim();
-						file1.WriteLine(remark);
+						log.WriteLine(remark);
 					}
 					filename = dr["file"].ToString().Trim();
 					//记录需要检查的文件名
-					if(!htVer.Contains(filename))
-						htVer[filename]=filename;
+					if(!htFile.Contains(filename))
+						htFile[filename]=filename;
 					//查找最新版本
 					if(IsNewer(dr["Ver"].ToString(),strLastVer))
 						strLastVer=dr["Ver"].ToString();
 					#endregion
 				}
 				//写日志结尾
-				file1.WriteLine("===============================================================================");
-				file1.WriteLine("                        最后更新日期："+DateTime.Now.ToString());
-				file1.WriteLine("                        最新版本："+strLastVer);
-				file1.WriteLine("===============================================================================");
-				file1.Close();
+				log.WriteLine("===============================================================================");
+				log.WriteLine("                        最后更新日期："+DateTime.Now.ToString());
+				log.WriteLine("                        最新版本："+strLastVer);
+				log.WriteLine("===============================================================================");
+				log.Close();
 				/*截止到这里是存日志*/
 
 
-				foreach(DictionaryEntry de in htVer)
+				foreach(DictionaryEntry de in htFile)
 				{
 					hasUp = false;				
 					remark = "";
@@ -253,14 +253,14 @@ namespace jaltevio.page
 							arrList.Add(strTemp);
 						}
 					}
-					StreamWriter file1 = new StreamWriter("UpDate.log",true);
+					StreamWriter log = new StreamWriter("UpDate.log",true);
 					for(int nn=0;nn<arrRemark.Count;nn++)
-						file1.WriteLine("☆ "+ arrRemark[nn].ToString());
-					file1.WriteLine("===============================================================================");
-					file1.WriteLine("                        最后更新日期："+DateTime.Now.ToString());
-					file1.WriteLine("                        最新版本："+lastVer);
-					file1.WriteLine("===============================================================================");
-					file1.Close();
+						log.WriteLine("☆ "+ arrRemark[nn].ToString());
+					log.WriteLine("===============================================================================");
+					log.WriteLine("                        最后更新日期："+DateTime.Now.ToString());
+					log.WriteLine("                        最新版本："+lastVer);
+					log.WriteLine("===============================================================================");
+					log.Close();
 
 
 					//若有有效文件则保存文件，保存成功后才记下最后更新版本号
